@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+
+public class InitialLoadingController : MonoBehaviour {
+  void Start () {
+    // Keeps the device screen from dimming.
+    Screen.sleepTimeout = SleepTimeout.NeverSleep;
+
+    AsyncOperation profileSceneLoaded = SceneManager.LoadSceneAsync("Profiles", LoadSceneMode.Single);
+  }
+}
