@@ -53,7 +53,7 @@ public class CameraController : MonoBehaviour, IBeginDragHandler, IDragHandler, 
 	/// <summary>
 	/// Needs at least two checkpoints; the far parallax camera is centred between the first two.
 	/// </summary>
-	public void ZoomToFitCheckpoints(Checkpoint[] checkpoints, bool animated, Completion completion)
+	public void ZoomToFitCheckpoints(Checkpoint[] checkpoints, bool animated, Completion completion = null)
 	{
 		Vector3 middle = Vector3.Lerp(checkpoints[0].transform.position, checkpoints[1].transform.position, .5f);
 		farParallaxCamera.transform.position = new Vector3(middle.x, middle.y, farParallaxCamera.transform.position.z);

@@ -7,3 +7,10 @@ public class EnvironmentTrigger : MonoBehaviour
 {
 	public EnvironmentTriggerType type;
 }
+
+public enum EnvironmentTriggerType
+{
+	ThunderCloud,
+	Balloon,
+	Wind
+}

@@ -57,3 +57,7 @@ public class Machinery : MonoBehaviour
 		_soundEffect.transform.SetParent(transform);
 	}
 }
+
+public enum MachineType
+{
+}

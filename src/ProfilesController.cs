@@ -75,7 +75,7 @@ public class ProfilesController : BaseSceneController
 		MusicPlayer.Instance.TransitionToState(MusicPlayer.State.Profiles);
 
 		// Tracks the "Profiles" state only when there is no previous tracking state.
-		if (_previousStateTrackingString == null) {
+		if (_previousStateTrackingString == "") {
 			TrackState ("Profiles");
 		}
 	}

@@ -29,7 +29,7 @@ public class RandomShipSfx : MonoBehaviour
 	
 	public void SetState(Ship.State state)
 	{ 
-		// Only IdleLeft uses the idle interval. Every other state uses the flying interval.
-		_currentInterval = state == Ship.State.IdleLeft ? idleSoundInterval : flyingSoundInterval;
+		// Only Idle uses the idle interval. Every other state uses the flying interval.
+		_currentInterval = state == Ship.State.Idle ? idleSoundInterval : flyingSoundInterval;
 	}
 }

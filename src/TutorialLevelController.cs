@@ -61,8 +61,8 @@ public class TutorialLevelController : BaseLevelController {
         print("Unhandled tutorial step!");
         break;
       }
-    } else if (currentState == State.Waiting) {
-      // Runs once, when the level first reaches Waiting; after this _runningTutorial is true and
+    } else if (currentState == State.Equipping) {
+      // Runs once, when the level first reaches Equipping; after this _runningTutorial is true and
       // this branch is skipped.
       ToggleTutorial(true);
       Instantiate(tutorialVOPrefab);

@@ -1,0 +1,47 @@
+// What every test shares: a clean engine with the example's scenes registered, a clean save
+// folder, and the game's static state as at launch. Tests share the engine, so they run one at a
+// time.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest
+{
+	static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+
+	static GameTest() { Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath); }
+
+	protected GameTest()
+	{
+		Engine.Reset();
+		if (Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
+		typeof(Profile).GetField("_activeProfile", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		typeof(BaseSceneController).GetField("_previousStateTrackingString", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, string.Empty);
+		Debug.quiet = true;
+		Screen.sleepTimeout = SleepTimeout.SystemSetting;
+		Scenes.RegisterAll();
+	}
+
+	/// <summary>Loads a scene on its own, as when it is started in the editor, and runs a frame.</summary>
+	protected static void Load(string scene, LoadSceneMode mode = LoadSceneMode.Single)
+	{
+		SceneManager.LoadSceneAsync(scene, mode);
+		Engine.Run(0.05f);
+	}
+
+	protected static void Run(float seconds) { Engine.Run(seconds); }
+
+	protected static bool Logged(string text) { return Debug.history.Any(l => l.Contains(text)); }
+
+	protected static int Count(string text) { return Debug.history.Count(l => l.Contains(text)); }
+
+	protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+	protected static void NoErrors() { Assert.Empty(Engine.errors.Select(e => e.ToString())); }
+}
