@@ -8,6 +8,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -44,4 +45,40 @@ public abstract class GameTest
 	protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
 	protected static void NoErrors() { Assert.Empty(Engine.errors.Select(e => e.ToString())); }
+}
+
+/// <summary>A level opened on its own, as from its marker, and waiting for the player.</summary>
+public abstract class LevelTest : GameTest
+{
+	protected BaseLevelController level;
+	protected Toolbox toolbox;
+	protected Lane lane;
+
+	protected void OpenLevel(int index)
+	{
+		Profile.activeProfile.gameState.currentLevelIndex = index;
+		Load("Level " + index);
+		level = Find<BaseLevelController>();
+		RunUntil(() => level.currentState == BaseLevelController.State.Equipping, 10f);
+		toolbox = Find<Toolbox>();
+		lane = toolbox.timeline.lane;
+	}
+
+	protected static void RunUntil(System.Func<bool> done, float seconds)
+	{
+		for (float t = 0; t < seconds && !done(); t += Engine.frameTime) Engine.Step();
+		Assert.True(done());
+	}
+
+	protected Ship ship { get { return Object.FindObjectsOfType<Ship>().First(s => s.GetComponent<Collider2D>().enabled); } }
+
+	protected Trigger[] SlotCards() { return lane.GetComponentsInChildren<Slot>().Select(s => s.GetComponentInChildren<Trigger>()).ToArray(); }
+
+	protected void Lay(params string[] cards)
+	{
+		for (int i = 0; i < cards.Length; i++)
+			if (cards[i] != null) Assert.True(Host.Drag(cards[i], i.ToString()));
+	}
+
+	protected void Play() { Assert.True(Host.Click("play")); }
 }
