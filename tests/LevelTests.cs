@@ -109,6 +109,40 @@ public class LevelTests : LevelTest
 		NoErrors();
 	}
 
+	[Theory]
+	[InlineData("water")]
+	[InlineData("thunder")]
+	[InlineData("balloon")]
+	[InlineData("fly-away")]
+	public void Losses_EachHazardCrashesTheShipWithItsSound(string kind)
+	{
+		OpenLevel(1);
+		Play();
+		RunUntil(() => ship.state == Ship.State.Flying, 5f);
+		var flying = ship;
+		flying.GetComponent<ShipSteering>().segments = null;
+		var position = new Vector3(20, 28, 0);
+		if (kind == "water")
+		{
+			Find<Ferr2DT_PathTerrain>().TerrainMaterial.gameObject.layer = LayerMask.NameToLayer("Water");
+			position = new Vector3(20, 0, 0);
+		}
+		if (kind == "balloon")
+		{
+			var balloon = new GameObject("Balloon");
+			balloon.AddComponent<BoxCollider2D>().isTrigger = true;
+			balloon.AddComponent<EnvironmentTrigger>().type = EnvironmentTriggerType.Balloon;
+			position = balloon.transform.position = new Vector3(30, 20, 0);
+		}
+		if (kind == "fly-away") position = new Vector3(20, 100, 0);
+		flying.transform.position = position;
+		RunUntil(() => level.currentState == State.Losing, 1f);
+		Run(0.1f);
+		Assert.Equal(Ship.State.Crashing, flying.state);
+		if (kind != "balloon") Assert.True(Logged("[sound] vo-crash-" + kind));
+		if (kind == "thunder") Assert.True(flying.GetComponentInChildren<Animator>().GetBool("Electrified"));
+	}
+
 	[Fact]
 	public void J10_Guide_FliesTheSolutionOneAtATimeThenFades()
 	{
