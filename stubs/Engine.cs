@@ -51,7 +51,7 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal Scene scene;
+		public Scene scene { get; internal set; }
 		bool _activeSelf = true;
 		public string tag = "Untagged";
 		public int layer;

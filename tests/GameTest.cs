@@ -27,7 +27,13 @@ public abstract class GameTest
 		Debug.quiet = true;
 		Screen.sleepTimeout = SleepTimeout.SystemSetting;
 		Scenes.RegisterAll();
+		SceneManager.Register("Test", () => { });
 	}
+
+	/// <summary>A blank scene for the parts that no scene of the example holds.</summary>
+	protected static void LoadTestScene() { Load("Test"); }
+
+	protected static T Spawn<T>(string name = "Test") where T : Component { return new GameObject(name).AddComponent<T>(); }
 
 	/// <summary>Loads a scene on its own, as when it is started in the editor, and runs a frame.</summary>
 	protected static void Load(string scene, LoadSceneMode mode = LoadSceneMode.Single)
