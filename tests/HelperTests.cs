@@ -86,9 +86,12 @@ public class HelperTests : LevelTest
 		Assert.Equal(Mathf.Sin(1f) * 0.1f, bar.image.uvRect.y, 2);
 
 		var canvas = Scenes.Canvas("Canvas");
-		var panel = Scenes.UI("Panel", canvas, 0, 0, 100, 100).AddComponent<LightPanel>();
-		panel.lightBeamImage = panel.gameObject.AddComponent<Image>();
+		var panelObject = Scenes.UI("Panel", canvas, 0, 0, 100, 100, typeof(Image));
+		panelObject.SetActive(false);
+		var panel = panelObject.AddComponent<LightPanel>();
+		panel.lightBeamImage = panelObject.GetComponent<Image>();
 		panel.lightBeam = (RectTransform)panel.transform;
+		panelObject.SetActive(true);
 		panel.Show(true, true);
 		Run(0.2f);
 		Assert.Equal(0.6f, panel.lightBeamImage.color.a, 3);
