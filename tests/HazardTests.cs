@@ -71,6 +71,9 @@ public class HazardTests : LevelTest
 		Assert.True(block.transform.position.y < 45);
 		Assert.True(blocks.glow.color.a < 1);
 		Assert.True(Logged("[sound] sfx-snow"));
+		block.transform.position = new Vector3(85, -100, 0);
+		Run(0.05f);
+		Assert.True(block.isKinematic);
 
 		level.Retry();
 		Run(1f);
@@ -167,8 +170,8 @@ public class HazardTests : LevelTest
 		RunUntil(() => colliders[0].enabled, 10f);
 		Run(0.1f);
 		Assert.True(Logged("[sound] sfx-slipstream"));
-		Run(2.2f);
-		Assert.Contains(wind.GetComponentsInChildren<WindTrailHead>(), h => h.GetComponent<TrailRenderer>().material.GetColor("_TintColor").a == 1f);
+		RunUntil(() => wind.GetComponentsInChildren<WindTrailHead>().Any(h => h.GetComponent<TrailRenderer>().material.GetColor("_TintColor").a == 1f), 2.6f);
+		Assert.True(colliders[0].enabled);
 		RunUntil(() => !colliders[0].enabled, 10f);
 		Assert.True(colliders[1].enabled);
 
