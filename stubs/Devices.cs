@@ -12,7 +12,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
 		public float fieldOfView = 60f;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
@@ -60,7 +59,6 @@ namespace UnityEngine
 	{
 		public static string[] names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
 		static int _level = 3;
-		public static int GetQualityLevel() { return _level; }
 		public static void SetQualityLevel(int index) { _level = index; }
 	}
 

@@ -140,7 +140,6 @@ namespace UnityEngine
 		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
-		public const float Infinity = float.PositiveInfinity;
 		public static float Abs(float v) { return Math.Abs(v); }
 		public static float Sqrt(float v) { return (float)Math.Sqrt(v); }
 		public static float Sin(float v) { return (float)Math.Sin(v); }
@@ -220,7 +219,6 @@ namespace UnityEngine
 	public static class Random
 	{
 		static System.Random _random = new System.Random();
-		public static void InitState(int seed) { _random = new System.Random(seed); }
 		public static float Range(float min, float max) { return min + (float)_random.NextDouble() * (max - min); }
 		/// <summary>The upper end is left out, as in the engine.</summary>
 		public static int Range(int min, int max) { return max <= min ? min : _random.Next(min, max); }

@@ -46,7 +46,6 @@ namespace UnityEngine
 	public class Rigidbody2D : Component
 	{
 		public Vector2 velocity;
-		public float angularVelocity;
 		public bool isKinematic;
 		public float mass = 1f;
 		public float drag;
@@ -81,16 +80,13 @@ namespace UnityEngine
 		public Rigidbody2D connectedBody;
 	}
 	public class FixedJoint2D : Joint2D { }
-	public class DistanceJoint2D : Joint2D { public float distance; }
+	public class DistanceJoint2D : Joint2D { }
 	public class HingeJoint2D : Joint2D
 	{
 		public Vector2 anchor;
 		public bool autoConfigureConnectedAnchor = true;
 	}
-	public class AreaEffector2D : Behaviour
-	{
-		public float forceAngle, forceMagnitude;
-	}
+	public class AreaEffector2D : Behaviour { }
 
 	public static class Physics2D
 	{

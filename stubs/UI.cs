@@ -37,7 +37,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> _listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) { _listeners.Add(call); }
-		public void RemoveAllListeners() { _listeners.Clear(); }
 		public void Invoke() { foreach (var l in _listeners.ToList()) l(); }
 		object ICopyable.Copy()
 		{
