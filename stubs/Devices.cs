@@ -81,19 +81,10 @@ namespace UnityEngine
 		public int sortingOrder;
 		public string sortingLayerName = "Default";
 		[NonSerialized] Material _material;
-		public Material sharedMaterial;
-		/// <summary>This renderer's own copy of its material, made on first use.</summary>
+		/// <summary>This renderer's own material, made on first use.</summary>
 		public Material material
 		{
-			get
-			{
-				if (_material == null)
-				{
-					_material = new Material { name = (sharedMaterial != null ? sharedMaterial.name : "Default") + " (Instance)" };
-					if (sharedMaterial != null) _material.SetColor("_TintColor", sharedMaterial.GetColor("_TintColor"));
-				}
-				return _material;
-			}
+			get { return _material ?? (_material = new Material { name = "Default (Instance)" }); }
 			set { _material = value; }
 		}
 	}

@@ -68,7 +68,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return (Transform)components[0]; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return _activeSelf; } }
 		public bool activeInHierarchy { get { return _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 		internal bool live { get { return !destroyed && scene != null && scene.live; } }
@@ -202,9 +201,7 @@ namespace UnityEngine
 		{
 			foreach (var c in Engine.coroutines.Where(c => c.owner == this && c.routine == routine)) c.done = true;
 		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 
-		public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, at = Time.time + time, repeat = -1 }); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.invokes.Add(new Engine.Invocation { owner = this, method = methodName, at = Time.time + time, repeat = repeatRate }); }
 		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
 
@@ -296,8 +293,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time { get; internal set; }
-		public static float deltaTime { get; internal set; } = Engine.frameTime;
-		public static float fixedDeltaTime { get { return Engine.frameTime; } }
+		public static float deltaTime { get { return Engine.frameTime; } }
 		public static int frameCount { get; internal set; }
 	}
 
@@ -350,7 +346,6 @@ namespace UnityEngine
 		{
 			Time.time += frameTime;
 			Time.frameCount++;
-			Time.deltaTime = frameTime;
 			SceneManager.Advance();
 			foreach (var b in Behaviours().Where(b => !b.started))
 			{
@@ -364,7 +359,7 @@ namespace UnityEngine
 			Resume(c => !(c.waitFor is WaitForFixedUpdate));
 			foreach (var i in invokes.Where(i => i.at <= Time.time).ToList())
 			{
-				if (i.repeat < 0) invokes.Remove(i); else i.at += i.repeat;
+				i.at += i.repeat;
 				if (i.owner && i.owner.gameObject.activeInHierarchy) Send(i.owner, i.method);
 			}
 			foreach (var b in Behaviours().Where(b => b.started)) Send(b, "LateUpdate");

@@ -20,7 +20,7 @@ namespace UnityEngine
 		public Vector2 offset;
 		public bool isTrigger;
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-		public Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
+		internal Rigidbody2D attachedRigidbody { get { return GetComponentInParent<Rigidbody2D>(); } }
 		public bool OverlapPoint(Vector2 point) { return bounds.Contains(point); }
 	}
 
@@ -56,7 +56,6 @@ namespace UnityEngine
 		public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
 		public float rotation { get { return transform.eulerAngles.z; } set { transform.eulerAngles = new Vector3(0, 0, value); } }
 
-		public void AddForce(Vector2 force) { AddForce(force, ForceMode2D.Force); }
 		public void AddForce(Vector2 force, ForceMode2D mode)
 		{
 			if (mode == ForceMode2D.Impulse) velocity += force / mass;
@@ -90,7 +89,7 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
-		public static Vector2 gravity = new Vector2(0, -9.81f);
+		internal static readonly Vector2 gravity = new Vector2(0, -9.81f);
 		static readonly HashSet<(Collider2D, Collider2D)> _touching = new HashSet<(Collider2D, Collider2D)>();
 		static readonly HashSet<(int, int)> _ignored = new HashSet<(int, int)>();
 

@@ -12,9 +12,7 @@ namespace UnityEngine.SceneManagement
 	public class Scene
 	{
 		public string name;
-		public int buildIndex;
 		internal bool loaded, activated;
-		public bool isLoaded { get { return loaded; } }
 		internal bool live { get { return loaded && activated; } }
 		internal IEnumerable<GameObject> roots { get { return Engine.objects.Where(g => g.scene == this && !g.destroyed && g.transform.parent == null).ToList(); } }
 		public override string ToString() { return name; }
@@ -86,7 +84,7 @@ namespace UnityEngine.SceneManagement
 			if (mode == LoadSceneMode.Single)
 				foreach (var s in scenes.ToList()) UnloadScene(s);
 			int index = _buildOrder.FindIndex(b => b.Key == op.sceneName);
-			var scene = new Scene { name = op.sceneName, buildIndex = index, loaded = true };
+			var scene = new Scene { name = op.sceneName, loaded = true };
 			scenes.Add(scene);
 			Debug.Log("[scene] loaded " + scene.name);
 			Engine.buildingScene = scene;
