@@ -41,8 +41,16 @@ public static class Host
 		var toolbox = UnityEngine.Object.FindObjectOfType<Toolbox>();
 		if (toolbox == null) { Debug.Log("no timeline here"); return false; }
 		var slots = toolbox.timeline.lane.GetComponentsInChildren<Slot>();
-		Vector2 from;
-		if (card.StartsWith("slot")) from = slots[int.Parse(card.Substring(4))].transform.position;
+		Vector2? At(string index)
+		{
+			int i;
+			if (!int.TryParse(index, NumberStyles.Integer, CultureInfo.InvariantCulture, out i)) Debug.Log("drag CARD SLOT");
+			else if (i < 0 || i >= slots.Length) Debug.Log("no slot " + index);
+			else return slots[i].transform.position;
+			return null;
+		}
+		Vector2? from;
+		if (card.StartsWith("slot")) from = At(card.Substring(4));
 		else
 		{
 			var drawer = toolbox.toolsDrawer;
@@ -50,11 +58,26 @@ public static class Host
 			if (home == null) { Debug.Log("no card '" + card + "'"); return false; }
 			from = home.position;
 		}
-		Vector2 target = to == "drawer" ? new Vector2(Screen.width / 2f, Screen.height - 100) : (Vector2)slots[int.Parse(to)].transform.position;
+		if (from == null) return false;
+		Vector2? target = to == "drawer" ? new Vector2(Screen.width / 2f, Screen.height - 100) : At(to);
+		if (target == null) return false;
 		Debug.Log("[drag] " + card + " to " + to);
-		toolbox.OnBeginDrag(new PointerEventData(EventSystem.current) { position = from });
-		toolbox.OnDrag(new PointerEventData(EventSystem.current) { position = target, delta = target - from });
-		toolbox.OnEndDrag(new PointerEventData(EventSystem.current) { position = target });
+		toolbox.OnBeginDrag(new PointerEventData(EventSystem.current) { position = from.Value });
+		toolbox.OnDrag(new PointerEventData(EventSystem.current) { position = target.Value, delta = target.Value - from.Value });
+		toolbox.OnEndDrag(new PointerEventData(EventSystem.current) { position = target.Value });
+		return true;
+	}
+
+	/// <summary>Drags the level view up or down by pixels, as a finger on the level would.</summary>
+	public static bool Pan(float pixels)
+	{
+		var cameras = UnityEngine.Object.FindObjectOfType<CameraController>();
+		if (cameras == null) { Debug.Log("no timeline here"); return false; }
+		var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+		cameras.OnBeginDrag(new PointerEventData(EventSystem.current) { position = centre });
+		cameras.OnDrag(new PointerEventData(EventSystem.current) { position = centre + new Vector2(0, pixels), delta = new Vector2(0, pixels) });
+		cameras.OnEndDrag(new PointerEventData(EventSystem.current) { position = centre + new Vector2(0, pixels) });
+		Debug.Log("[pan] " + pixels + ": camera at y " + cameras.mainCamera.transform.position.y.ToString("0.##", CultureInfo.InvariantCulture));
 		return true;
 	}
 
@@ -66,13 +89,20 @@ public static class Host
 		{
 			case "": return true;
 			case "quit": return false;
-			case "wait": Engine.Run(float.Parse(parts[1], CultureInfo.InvariantCulture)); return true;
-			case "click": Click(parts[1]); break;
+			case "wait":
+				float seconds;
+				if (parts.Length < 2 || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) goto default;
+				Engine.Run(seconds); return true;
+			case "click": if (parts.Length < 2) goto default; Click(parts[1]); break;
+			case "pan":
+				float pixels;
+				if (parts.Length < 2 || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out pixels)) goto default;
+				Pan(pixels); break;
 			case "drag":
 				var args = parts.Length > 1 ? parts[1].Split(' ') : new string[0];
 				if (args.Length == 2) Drag(args[0], args[1]); else Debug.Log("drag CARD SLOT");
 				break;
-			default: Debug.Log("commands: click NAME, drag CARD SLOT, wait SECONDS, quit"); break;
+			default: Debug.Log("commands: click NAME, drag CARD SLOT, pan PIXELS, wait SECONDS, quit"); break;
 		}
 		Engine.Step();
 		return true;
