@@ -85,19 +85,15 @@ public static class Host
 	public static bool Command(string line)
 	{
 		var parts = line.Trim().Split(new[] { ' ' }, 2);
+		float number = 0;
+		bool numbered = parts.Length > 1 && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out number);
 		switch (parts[0])
 		{
 			case "": return true;
 			case "quit": return false;
-			case "wait":
-				float seconds;
-				if (parts.Length < 2 || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) goto default;
-				Engine.Run(seconds); return true;
+			case "wait": if (!numbered) goto default; Engine.Run(number); return true;
 			case "click": if (parts.Length < 2) goto default; Click(parts[1]); break;
-			case "pan":
-				float pixels;
-				if (parts.Length < 2 || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out pixels)) goto default;
-				Pan(pixels); break;
+			case "pan": if (!numbered) goto default; Pan(number); break;
 			case "drag":
 				var args = parts.Length > 1 ? parts[1].Split(' ') : new string[0];
 				if (args.Length == 2) Drag(args[0], args[1]); else Debug.Log("drag CARD SLOT");
