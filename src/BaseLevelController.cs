@@ -186,6 +186,10 @@ public class BaseLevelController : BaseSceneController {
 				if (windController != null) {
 					windController.Configure();
 				}
+				var wind = o.GetComponent<WindController>();
+				if (wind != null) {
+					wind.Configure();
+				}
 			}
 		}
 	}

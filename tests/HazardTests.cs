@@ -119,10 +119,11 @@ public class HazardTests : LevelTest
 	}
 
 	[Fact]
-	public void WindController_StopsForAStoneAndStartsOnConfigure()
+	public void WindController_StopsForAStoneAndStartsOnRetry()
 	{
 		OpenLevel(1);
 		var controller = Trigger<WindController>("WindController", null, new Vector3(100, 0, 0));
+		controller.tag = "WindController";
 		controller.areaEffector = controller.gameObject.AddComponent<AreaEffector2D>();
 		controller.windRenderer = Find<WindRenderer>();
 		var rock = Body("Rock", null, new Vector3(100, 10, 0));
@@ -133,7 +134,9 @@ public class HazardTests : LevelTest
 		var stone = Body("Stone", null, new Vector3(100, 0, 0), "RollingStone");
 		Run(0.1f);
 		Assert.False(controller.areaEffector.enabled || controller.windRenderer.enabled);
-		controller.Configure();
+		stone.transform.position = new Vector3(100, 100, 0);
+		level.Retry();
+		Run(1f);
 		Assert.True(controller.areaEffector.enabled && controller.windRenderer.enabled);
 	}
 
