@@ -20,12 +20,14 @@ public class RollingStone : MonoBehaviour {
   }
 
   /// <summary>
-  /// Makes the stones kinematic again and puts them back at their spawn.
+  /// Makes the stones kinematic again, stops them and puts them back at their spawn.
   /// </summary>
   public void Configure() {
     for (int i = 0; i < _stones.Length; i++) {
       Rigidbody2D stone = _stones[i];
       stone.isKinematic = true;
+      stone.velocity = Vector2.zero;
+      stone.angularVelocity = 0f;
       stone.transform.position = _spawnPositions[i];
     }
     startTrigger.Configure();

@@ -37,6 +37,8 @@ public class SnowBlock : MonoBehaviour {
 	/// </summary>
 	public void Configure () {
 		body.isKinematic = true;
+		body.velocity = Vector2.zero;
+		body.angularVelocity = 0f;
 		transform.position = _spawnPosition;
 		transform.rotation = _spawnRotation;
 	}

@@ -66,7 +66,11 @@ public class UniWebViewHelper {
 
     /// Gets streaming path URL for a file under Application.streamingAssetsPath combined with given path.
     public static string streamingAssetURLForPath(string path) {
+        #if UNITY_ANDROID && !UNITY_EDITOR
         return "file:///android_asset/"+path;
+        #else
+        return "file://"+Application.streamingAssetsPath+"/"+path;
+        #endif
     }
 
 }

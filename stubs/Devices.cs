@@ -236,6 +236,8 @@ namespace UnityEngine
 				return path;
 			}
 		}
+		/// <summary>The StreamingAssets folder beside the host's program.</summary>
+		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 	}
 
 	public static class PlayerPrefs

@@ -46,6 +46,7 @@ namespace UnityEngine
 	public class Rigidbody2D : Component
 	{
 		public Vector2 velocity;
+		public float angularVelocity;
 		public bool isKinematic;
 		public float mass = 1f;
 		public float drag;

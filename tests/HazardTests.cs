@@ -78,6 +78,7 @@ public class HazardTests : LevelTest
 		level.Retry();
 		Run(1f);
 		Assert.True(stone.isKinematic && block.isKinematic);
+		Assert.True(stone.velocity == Vector2.zero && block.velocity == Vector2.zero);
 		Assert.Equal(new Vector3(50, 45, 0), stone.transform.position);
 		Assert.Equal(new Vector3(85, 45, 0), block.transform.position);
 		Assert.Equal(1f, blocks.glow.color.a);

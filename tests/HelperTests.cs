@@ -17,7 +17,7 @@ public class HelperTests : LevelTest
 		pages.htmlText = "<p>Hej</p>";
 		pages.LoadFromFile();
 		var view = GameObject.Find("WebView").GetComponent<UniWebView>();
-		Assert.Equal("file:///android_asset/about.html", view.loadedUrl);
+		Assert.Equal("file://" + Application.streamingAssetsPath + "/about.html", view.loadedUrl);
 		Assert.True(view.toolBarShow && view.shown);
 		pages.LoadFromText();
 		Assert.Single(Object.FindObjectsOfType<GameObject>(), g => g.name == "WebView");
