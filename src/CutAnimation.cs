@@ -28,7 +28,7 @@ public class CutAnimation : MonoBehaviour {
 		while (distance >= 0.1f) {
 			// Moves a share of the remaining distance each frame, so it slows as it nears the
 			// target.
-			transform.position = Vector3.Slerp(transform.position, _target, 10 * Time.deltaTime);
+			transform.position = Vector3.Lerp(transform.position, _target, 10 * Time.deltaTime);
 			distance = Vector2.Distance(transform.position, _target);
 			yield return null;
 		}

@@ -71,9 +71,9 @@ public class LoadingController : BaseSceneController {
     AsyncOperation operation = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
 		operation.allowSceneActivation = false;
 
-		// Waits until loading passes 90% or 1.5 seconds have passed since the request, whichever
+		// Waits until loading reaches 90% or 1.5 seconds have passed since the request, whichever
 		// comes first.
-		while (operation.progress <= 0.9f && Time.time - _loadStartTime < 1.5f) {
+		while (operation.progress < 0.9f && Time.time - _loadStartTime < 1.5f) {
 			yield return null;
 		}
 

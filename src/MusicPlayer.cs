@@ -122,6 +122,9 @@ public class MusicPlayer : MonoBehaviour
 				StartCoroutine(FadeOutAudio(_completedLevelVO.GetComponent<AudioSource>()));
 			if (_completedLevelMusic != null)
 				StartCoroutine(FadeOutAudio(_completedLevelMusic.GetComponent<AudioSource>()));
+			// Cleared once handed to a fade, so a second state change does not fade them again.
+			_completedLevelVO = null;
+			_completedLevelMusic = null;
 			
 			switch (_currentState)
 			{

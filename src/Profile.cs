@@ -88,11 +88,13 @@ public class Profile
 		{
 			Debug.Log(path);
 			BinaryFormatter bf = new BinaryFormatter();
-			FileStream file = File.Open(path, FileMode.Open);
-			Profile profile = (Profile)bf.Deserialize(file);
-			file.Close();
-			Debug.Log("Done.. (" + profile.name + ")");
-			return profile;
+			using (FileStream file = File.Open(path, FileMode.Open))
+			{
+				Profile profile = (Profile)bf.Deserialize(file);
+				file.Close();
+				Debug.Log("Done.. (" + profile.name + ")");
+				return profile;
+			}
 		}
 		
 		Debug.Log("File not found..");
@@ -113,10 +115,12 @@ public class Profile
 		CreateDirectoryIfNeeded();
 		var path = profileSavePath;
 		// FileMode.Create overwrites an existing save for the same name.
-		FileStream file = File.Open(path, FileMode.Create);
-		BinaryFormatter bf = new BinaryFormatter();
-		bf.Serialize(file, this);
-		file.Close();
+		using (FileStream file = File.Open(path, FileMode.Create))
+		{
+			BinaryFormatter bf = new BinaryFormatter();
+			bf.Serialize(file, this);
+			file.Close();
+		}
 		Debug.Log("Done..");
 	}
 

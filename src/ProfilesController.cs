@@ -189,7 +189,7 @@ public class ProfilesController : BaseSceneController
 
 			_webView.Hide(false, UniWebViewTransitionEdge.None, 0.4f, null);
 			// The reference is cleared so the next ToggleForParents builds a new web view.
-			DestroyImmediate(_webView);
+			DestroyImmediate(_webView.gameObject);
 			_webView = null;
 		}
 	}

@@ -147,7 +147,7 @@ public class WindRenderer : MonoBehaviour {
     int tesselation = 20;
     float length = 0f;
     Vector3 startPosition = PositionForProgress(0f);
-    for (int i = 0; i < tesselation; i++) {
+    for (int i = 1; i <= tesselation; i++) {
       var newPosition = PositionForProgress((float)i / tesselation);
       length += Vector3.Distance(startPosition, newPosition);
       startPosition = newPosition;

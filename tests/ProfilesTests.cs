@@ -65,7 +65,7 @@ public class ProfilesTests : GameTest
 		var oldEventSystem = EventSystem.current;
 
 		Host.Click("play");
-		Run(0.5f);
+		Run(0.1f);
 		Assert.True(LoadingController.instance.loadingCanvas.enabled);
 		Assert.Equal(1f, LoadingController.instance.loadingCanvas.GetComponentInChildren<CanvasGroup>().alpha);
 		Assert.True(oldEventSystem == null);
