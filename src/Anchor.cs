@@ -62,7 +62,7 @@ public class Anchor : MonoBehaviour
 	private void ActivateSoundEffect(Transform ship)
 	{
 		// The sound is parented to the ship, not the anchor, so it follows the ship.
-		_throwAnchorSoundEffect = (GameObject)Instantiate(throwAnchorSoundPrefab, transform.position, Quaternion.identity);
+		_throwAnchorSoundEffect = Instantiate(throwAnchorSoundPrefab, transform.position, Quaternion.identity);
 		_throwAnchorSoundEffect.transform.SetParent(ship);
 	}
 }

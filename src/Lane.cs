@@ -237,7 +237,7 @@ public class Lane : MonoBehaviour {
 				int triggerIncrement = followWind.windRenderer.GridUnitsForGridSize(segment.gridSize);
 
 				for (int i = 0; i < triggerIncrement; i++) {
-					GameObject triggerCopy = (GameObject)Instantiate(segment.trigger.gameObject);
+					GameObject triggerCopy = Instantiate(segment.trigger.gameObject);
 					Trigger replacedTrigger;
 					PlaceTrigger(triggerCopy.GetComponent<Trigger>(), _slots[slotIndex], out replacedTrigger);
 					if (replacedTrigger != null) {

@@ -53,7 +53,7 @@ public class Machinery : MonoBehaviour
 		{
 			return;
 		}
-		_soundEffect = (GameObject)Instantiate(soundPrefab, transform.position, Quaternion.identity);
+		_soundEffect = Instantiate(soundPrefab, transform.position, Quaternion.identity);
 		_soundEffect.transform.SetParent(transform);
 	}
 }

@@ -210,7 +210,7 @@ public class ProfilesController : BaseSceneController
 
 	private void InsertProfileButtonForProfile(Profile profile, bool animate = true)
 	{
-		var profileButtonGO = Instantiate(profileButtonPrefab) as GameObject;
+		var profileButtonGO = Instantiate(profileButtonPrefab);
 
 		// The index picks both the large and the small sprite and is captured by the click
 		// handler.
@@ -349,7 +349,7 @@ public class ProfilesController : BaseSceneController
 		// Only one web view is created. It is shown at once, even while the page is still loading.
 		if (_webView == null) {
 			var prefab = (GameObject)Resources.Load("UniWebViewObject");
-			var go = (GameObject)Instantiate(prefab, forParentsScreen.transform);
+			var go = Instantiate(prefab, forParentsScreen.transform);
 			// The 150-unit inset is in canvas units and scaled to pixels. For example, a scale of
 			// 2 gives 300-pixel insets on every edge.
 			var scale = _forParentsScreenCanvasGroup.GetComponentInParent<CanvasScaler>().transform.localScale.x;

@@ -40,7 +40,7 @@ public class Rope : MonoBehaviour
 		// links after it.
 		if (links.Count == 0)
 		{
-			var link = (GameObject)Instantiate(ropeLinkPrefab, connection.transform.position, Quaternion.identity);
+			var link = Instantiate(ropeLinkPrefab, connection.transform.position, Quaternion.identity);
 			link.transform.SetParent(transform, true);
 			link.GetComponent<HingeJoint2D>().connectedBody = connection;
 			links.Add(link.GetComponent<RopeLink>());
@@ -80,7 +80,7 @@ public class Rope : MonoBehaviour
 
 		// Each new link is placed one link height below the previous link.
 		var position = new Vector3(previousLink.transform.position.x, previousLink.transform.position.y - _linkHeight, previousLink.transform.position.z);
-		var link = (GameObject)Instantiate(ropeLinkPrefab, position, Quaternion.identity);
+		var link = Instantiate(ropeLinkPrefab, position, Quaternion.identity);
 		link.transform.SetParent(transform, true);
 		link.transform.localScale = previousLink.transform.localScale;
 		link.transform.name = "Link - " + linkNumber;

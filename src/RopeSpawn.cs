@@ -45,7 +45,7 @@ public class RopeSpawn : MonoBehaviour {
 	/// otherwise it is built to full length at once.
 	/// </summary>
 	public void GenerateRope(Rigidbody2D destination, Transform parent, bool waitUntilGrounded) {
-		_rope = ((GameObject)Instantiate(ropePrefab, transform.position, Quaternion.identity)).GetComponent<Rope>();
+		_rope = Instantiate(ropePrefab, transform.position, Quaternion.identity).GetComponent<Rope>();
 		_rope.transform.SetParent(parent);
 		_destination = destination;
 		// The destination becomes a child of the rope, so detaching or moving the rope carries the

@@ -183,7 +183,7 @@ public class Ship : MonoBehaviour {
 	}
 
 	private IEnumerator ThrowAnchor(Vector3 destination) {
-		GameObject anchor = (GameObject)Instantiate(anchorPrefab, _ropeSpawn.transform.position, _ropeSpawn.transform.rotation);
+		GameObject anchor = Instantiate(anchorPrefab, _ropeSpawn.transform.position, _ropeSpawn.transform.rotation);
 		_ropeSpawn.GenerateRope(anchor.GetComponent<Rigidbody2D>(), _toolPool.transform, true);
 		Anchor anchorComponent = anchor.GetComponent<Anchor>();
 		// Returns the anchor's Throw enumerator, so the caller's yield waits for the throw to

@@ -88,7 +88,7 @@ public class Trigger : MonoBehaviour {
     void PlaySfx(GameObject[] sfxPrefabs) {
         float totalDelay = 0.0f; 
         foreach (GameObject sfxPrefab in sfxPrefabs) {
-            GameObject instance = (GameObject)Instantiate(sfxPrefab, _soundListenerPosition, Quaternion.identity);
+            GameObject instance = Instantiate(sfxPrefab, _soundListenerPosition, Quaternion.identity);
             totalDelay += instance.GetComponent<RandomSfx>().randomDelay;
             this.ExecuteIn(totalDelay, () => {
                 instance.GetComponent<AudioSource>().Play();
@@ -98,7 +98,7 @@ public class Trigger : MonoBehaviour {
     void PlaySfx(GameObject sfxPrefab) {
         // A missing prefab plays nothing.
         if (sfxPrefab == null) { return; }
-        GameObject instance = (GameObject)Instantiate(sfxPrefab, _soundListenerPosition, Quaternion.identity);
+        GameObject instance = Instantiate(sfxPrefab, _soundListenerPosition, Quaternion.identity);
         instance.GetComponent<RandomSfx>().playOnAwake = true;
     }
 }
