@@ -182,13 +182,13 @@ public class BaseLevelController : BaseSceneController {
 
 		if (windControllers != null) {
 			foreach (var o in windControllers) {
-				var windController = o.GetComponent<WindRenderer>();
+				var windRenderer = o.GetComponent<WindRenderer>();
+				if (windRenderer != null) {
+					windRenderer.Configure();
+				}
+				var windController = o.GetComponent<WindController>();
 				if (windController != null) {
 					windController.Configure();
-				}
-				var wind = o.GetComponent<WindController>();
-				if (wind != null) {
-					wind.Configure();
 				}
 			}
 		}
@@ -455,11 +455,11 @@ public class BaseLevelController : BaseSceneController {
         // intended route from the first segment's origin.
         var segments = this.GetOrCreateToolbox().timeline.lane.SegmentsForTriggers(this._solutionTriggers.ToList());
         var origin = segments[0].origin;
-        var prefab = Instantiate(this.irrblossPrefab, origin, Quaternion.identity, transform);
-        var irrbloss = prefab.GetComponent<Irrbloss>();
+        var irrblossObject = Instantiate(this.irrblossPrefab, origin, Quaternion.identity, transform);
+        var irrbloss = irrblossObject.GetComponent<Irrbloss>();
         irrbloss.segments = segments;
         irrbloss.TransitionToState(Irrbloss.State.Flying);
-        this._cameraController.SetTarget(prefab.transform);
+        this._cameraController.SetTarget(irrblossObject.transform);
 	}
 
 	void Reset() {

@@ -12,17 +12,17 @@ public class IntroArrangement : MonoBehaviour
 		// This is the depth from the camera to the snow, assuming they lie on opposite sides of z
 		// = 0.
 		var z = Mathf.Abs(leftSnow.position.z) + Mathf.Abs(camera.transform.position.z);
-		var topLeft = camera.ViewportToWorldPoint(new Vector3(0, 0, z));
+		var bottomLeft = camera.ViewportToWorldPoint(new Vector3(0, 0, z));
 		Vector3 leftSnowPosition = leftSnow.position;
 		// Viewport y = 0 is the bottom edge, so only x is used here. It places the left snow 0.5
 		// units beyond the left screen edge.
-		leftSnowPosition.x = topLeft.x - 0.5f;
+		leftSnowPosition.x = bottomLeft.x - 0.5f;
 		leftSnow.position = leftSnowPosition;
 		
-		var topRight = camera.ViewportToWorldPoint(new Vector3(1, 0, z));
+		var bottomRight = camera.ViewportToWorldPoint(new Vector3(1, 0, z));
 		Vector3 rightSnowPosition = rightSnow.position;
 		// Places the right snow 0.5 units beyond the right screen edge.
-		rightSnowPosition.x = topRight.x + 0.5f;
+		rightSnowPosition.x = bottomRight.x + 0.5f;
 		rightSnow.position = rightSnowPosition;
 	}
 }

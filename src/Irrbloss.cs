@@ -19,10 +19,10 @@ public class Irrbloss : MonoBehaviour {
 	private int _currentSegment;
 	private float _progress;
 	private float _lifetime;
-	private AudioSource _audioSoruce;
+	private AudioSource _audioSource;
 
 	void Start () {
-		this._audioSoruce = GetComponent<AudioSource>();
+		this._audioSource = GetComponent<AudioSource>();
 		var particles = GetComponentsInChildren<ParticleSystem>();
 		foreach (var particle in particles) {
 			// Keeps the longest particle lifetime, so destruction waits until the last particles
@@ -72,8 +72,8 @@ public class Irrbloss : MonoBehaviour {
         int target = 0;
         // Lowers the volume by 0.05 per frame, so going from full volume to silent takes about 20
         // frames.
-        while (this._audioSoruce.volume > target) {
-            this._audioSoruce.volume -= 0.05f;
+        while (this._audioSource.volume > target) {
+            this._audioSource.volume -= 0.05f;
             yield return null;
         }
     }

@@ -226,7 +226,7 @@ public class Lane : MonoBehaviour {
 			}
 		}
 
-		List<Trigger> instantiatedTriggers = new List<Trigger>();
+		List<Trigger> replacedTriggers = new List<Trigger>();
 
 		int slotIndex = 0;
 		foreach (Segment segment in segments) {
@@ -241,7 +241,7 @@ public class Lane : MonoBehaviour {
 					Trigger replacedTrigger;
 					PlaceTrigger(triggerCopy.GetComponent<Trigger>(), _slots[slotIndex], out replacedTrigger);
 					if (replacedTrigger != null) {
-						instantiatedTriggers.Add(replacedTrigger);
+						replacedTriggers.Add(replacedTrigger);
 					}
 					slotIndex++;
 				}
@@ -251,6 +251,6 @@ public class Lane : MonoBehaviour {
 			}
 		}
 
-		return instantiatedTriggers;
+		return replacedTriggers;
 	}
 }

@@ -23,8 +23,8 @@ public class RopeSpawn : MonoBehaviour {
 			if (!_destination.GetComponent<Anchor>().grounded) {
 				// Aims at where the destination will be after this physics step, so the rope is
 				// long enough before the anchor moves away.
-				Vector2 velocity = new Vector2(_destination.position.x, _destination.position.y) + _destination.velocity*Time.deltaTime;
-				float distance = Vector2.Distance(transform.position, velocity);
+				Vector2 nextPosition = new Vector2(_destination.position.x, _destination.position.y) + _destination.velocity*Time.deltaTime;
+				float distance = Vector2.Distance(transform.position, nextPosition);
 				// Adds links until the rope spans that distance, re-attaching the final link to
 				// the destination after each one.
 				while (_rope.length < distance) {

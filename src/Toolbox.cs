@@ -99,14 +99,14 @@ public class Toolbox : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragH
 
     IEnumerator ShowToolbox(Completion completion) {
         var height = GetComponent<RectTransform>().rect.height;
-        var showingPosition = GetComponent<RectTransform>().anchoredPosition;
-        var destination = showingPosition;
+        var initialPosition = GetComponent<RectTransform>().anchoredPosition;
+        var destination = initialPosition;
         destination.y += height;
 
         float lerpValue = 0;
         while (lerpValue < 1) {
             lerpValue += Time.deltaTime / 0.2f;
-            GetComponent<RectTransform>().anchoredPosition = Vector3.Lerp(showingPosition, destination, lerpValue);
+            GetComponent<RectTransform>().anchoredPosition = Vector3.Lerp(initialPosition, destination, lerpValue);
             yield return null;
         }
 
