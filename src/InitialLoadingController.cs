@@ -7,6 +7,6 @@ public class InitialLoadingController : MonoBehaviour {
     // Keeps the device screen from dimming.
     Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
-    AsyncOperation profileSceneLoaded = SceneManager.LoadSceneAsync("Profiles", LoadSceneMode.Single);
+    SceneManager.LoadSceneAsync("Profiles", LoadSceneMode.Single);
   }
 }

@@ -140,11 +140,8 @@ public class MusicPlayer : MonoBehaviour
 	{
 		SnapshotForState(State.InGameWinLose).TransitionTo(_transitionDuration);
 
-		GameObject newMusic;
-		float length = 0f;
-
-		newMusic = Instantiate(inGameWinMusic);
-		length = newMusic.GetComponent<AudioSource>().clip.length;
+		GameObject newMusic = Instantiate(inGameWinMusic);
+		float length = newMusic.GetComponent<AudioSource>().clip.length;
 
 		newMusic.transform.SetParent(transform);
 
